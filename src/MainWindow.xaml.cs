@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace Presentation_RC_Server
+{
+    /// <summary>
+    /// MainWindow.xaml 的互動邏輯
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public Thread myMainThread;
+        
+        public static int VERSION = 0;
+        public static string UPDATE_LINK = "http://updates.example/prc/";
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            loadIpAddress();
+            Closed += MainWindow_Closed;
+            Thread myThread = new Thread(loadInfo);
+            myMainThread = myThread;
+            myThread.Start();
+        }
+
+        private void MainWindow_Closed(object sender, EventArgs e)
+        {
+            Environment.Exit(1);
+        }
+
+        public void loadIpAddress()
+        {
+            ip_text.Content = GetIp();
+        }
+
+        public static string GetIp()
+        {
+            string RetVal;
+
+            using (Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
+            {
+                sock.Connect("8.8.8.8", 65530);
+                IPEndPoint endPoint = sock.LocalEndPoint as IPEndPoint;
+                RetVal = endPoint.Address.ToString();
+            }
+
+            return RetVal;
+        }
+
+        public static String GetLocalIPAddress()
+        {
+            var host = Dns.GetHostEntry(Dns.GetHostName());
+            foreach (var ip in host.AddressList)
+            {
+                if (ip.AddressFamily == AddressFamily.InterNetwork)
+                {
+                    return ip.ToString();
+                }
+            }
+            throw new Exception("No network adapters with an IPv4 address in the system!");
+        }
+
+        private void connect_btn_Click(object sender, RoutedEventArgs e)
+        {
+            if (!connect_btn.Content.Equals("Connected"))
+            {
+                loadIpAddress();
+                connect_btn.Content = "Waiting to connect...";
+                Thread myThread = new Thread(openConnect);
+                myMainThread = myThread;
+                myThread.Start();
+            }
+        }
+
+        public void loadInfo() {
+            try
+            {
+                string content;
+
+                var request = (HttpWebRequest)WebRequest.Create("http://updates.example/prc/presentationrcserverversion");
+                var response = (HttpWebResponse)request.GetResponse();
+                using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+                {
+                    content = reader.ReadToEnd();
+                }
+
+                string[] array = content.Split('+');
+                if (Int32.Parse(array[0]) > VERSION)
+                {
+                    if (System.Windows.MessageBox.Show(array[1], "Update your program", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    {
+                        System.Diagnostics.Process.Start(UPDATE_LINK);
+                    }
+                    
+                }
+            }
+            catch (Exception) {
+            }
+        }
+        
+
+        public void openConnect()
+        {
+            try
+            {
+                Socket serverSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                serverSocket.Bind(new IPEndPoint(IPAddress.Any, 2204));
+                serverSocket.Listen(1);
+
+                Socket socket = serverSocket.Accept();
+
+                Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(delegate ()
+                {
+                    connect_btn.Content = "Connected";
+                }));
+
+                byte[] buffer;
+                do
+                {
+
+                    buffer = new byte[1024];
+                    socket.Receive(buffer);
+
+                    var message = Encoding.UTF8.GetString(buffer);
+
+                    System.Windows.Forms.InputLanguage.CurrentInputLanguage = System.Windows.Forms.InputLanguage.FromCulture(new System.Globalization.CultureInfo("en-US"));
+                    if (buffer[0] == 1)
+                    {
+                        System.Windows.Forms.SendKeys.SendWait("{DOWN}");
+                    }
+                    if (buffer[0] == 2)
+                    {
+                        System.Windows.Forms.SendKeys.SendWait("{UP}");
+                    }
+                    if (buffer[0] == 3)
+                    {
+                        System.Windows.Forms.SendKeys.SendWait("{b}");
+                    }
+                    if (buffer[0] == 4)
+                    {
+                        System.Windows.Forms.SendKeys.SendWait("{ESC}");
+                    }
+                    if (buffer[0] == 5)
+                    {
+                        System.Windows.Forms.SendKeys.SendWait("+{F5}");
+                    }
+                } while (buffer[0] != 0);
+
+                Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(delegate ()
+                {
+                    connect_btn.Content = "Start";
+                }));
+
+                serverSocket.Close();
+                socket.Close();
+                serverSocket.Disconnect(false);
+                socket.Disconnect(false);
+                
+            }
+            catch (Exception)
+            {
+                
+            }
+
+        }
+    }
+}
