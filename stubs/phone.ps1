@@ -6,6 +6,7 @@ param(
     [Parameter(ValueFromRemainingArguments = $true)][byte[]]$Commands
 )
 
+$ErrorActionPreference = "Stop"
 $client = New-Object System.Net.Sockets.TcpClient($Address, 2204)
 $stream = $client.GetStream()
 foreach ($command in $Commands) {
