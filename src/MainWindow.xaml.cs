@@ -46,7 +46,14 @@ namespace Presentation_RC_Server
 
             using (Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
             {
-                sock.Connect("8.8.8.8", 65530);
+                try
+                {
+                    sock.Connect("8.8.8.8", 65530);
+                }
+                catch (SocketException)
+                {
+                    return GetLocalIPAddress();
+                }
                 IPEndPoint endPoint = sock.LocalEndPoint as IPEndPoint;
                 RetVal = endPoint.Address.ToString();
             }
@@ -69,7 +76,7 @@ namespace Presentation_RC_Server
 
         private void connect_btn_Click(object sender, RoutedEventArgs e)
         {
-            if (!connect_btn.Content.Equals("Connected"))
+            if (connect_btn.Content.Equals("Start"))
             {
                 loadIpAddress();
                 connect_btn.Content = "Waiting to connect...";
@@ -108,13 +115,15 @@ namespace Presentation_RC_Server
 
         public void openConnect()
         {
+            Socket serverSocket = null;
+            Socket socket = null;
             try
             {
-                Socket serverSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                serverSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 serverSocket.Bind(new IPEndPoint(IPAddress.Any, 2204));
                 serverSocket.Listen(1);
 
-                Socket socket = serverSocket.Accept();
+                socket = serverSocket.Accept();
 
                 Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(delegate ()
                 {
@@ -166,7 +175,12 @@ namespace Presentation_RC_Server
             }
             catch (Exception)
             {
-                
+                serverSocket?.Close();
+                socket?.Close();
+                Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(delegate ()
+                {
+                    connect_btn.Content = "Start";
+                }));
             }
 
         }
