@@ -25,9 +25,8 @@ namespace Presentation_RC_Server
             InitializeComponent();
             loadIpAddress();
             Closed += MainWindow_Closed;
-            Thread myThread = new Thread(loadInfo);
-            myMainThread = myThread;
-            myThread.Start();
+            myMainThread = new Thread(loadInfo);
+            myMainThread.Start();
         }
 
         private void MainWindow_Closed(object sender, EventArgs e)
@@ -80,9 +79,8 @@ namespace Presentation_RC_Server
             {
                 loadIpAddress();
                 connect_btn.Content = "Waiting to connect...";
-                Thread myThread = new Thread(openConnect);
-                myMainThread = myThread;
-                myThread.Start();
+                myMainThread = new Thread(openConnect);
+                myMainThread.Start();
             }
         }
 
