@@ -15,7 +15,7 @@ namespace Presentation_RC_Server
     /// </summary>
     public partial class MainWindow : Window
     {
-        public Thread myMainThread;
+        public Thread workerThread;
         
         public static int VERSION = 0;
         public static string UPDATE_LINK = "http://updates.example/prc/";
@@ -25,8 +25,8 @@ namespace Presentation_RC_Server
             InitializeComponent();
             loadIpAddress();
             Closed += MainWindow_Closed;
-            myMainThread = new Thread(loadInfo);
-            myMainThread.Start();
+            workerThread = new Thread(loadInfo);
+            workerThread.Start();
         }
 
         private void MainWindow_Closed(object sender, EventArgs e)
@@ -79,8 +79,8 @@ namespace Presentation_RC_Server
             {
                 loadIpAddress();
                 connect_btn.Content = "Waiting to connect...";
-                myMainThread = new Thread(openConnect);
-                myMainThread.Start();
+                workerThread = new Thread(openConnect);
+                workerThread.Start();
             }
         }
 
