@@ -41,8 +41,6 @@ namespace Presentation_RC_Server
 
         public static string GetIp()
         {
-            string RetVal;
-
             using (Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
             {
                 try
@@ -54,10 +52,8 @@ namespace Presentation_RC_Server
                     return GetLocalIPAddress();
                 }
                 IPEndPoint endPoint = sock.LocalEndPoint as IPEndPoint;
-                RetVal = endPoint.Address.ToString();
+                return endPoint.Address.ToString();
             }
-
-            return RetVal;
         }
 
         public static String GetLocalIPAddress()
