@@ -85,8 +85,8 @@ namespace Presentation_RC_Server
             {
                 string content;
 
-                var request = (HttpWebRequest)WebRequest.Create("http://updates.example/prc/presentationrcserverversion");
-                var response = (HttpWebResponse)request.GetResponse();
+                var request = WebRequest.Create("http://updates.example/prc/presentationrcserverversion");
+                var response = request.GetResponse();
                 using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                 {
                     content = reader.ReadToEnd();
